@@ -85,8 +85,8 @@ public class GameState : MonoBehaviour
 		sessionsSinceStart = 0;
 
 		info = new GameInfo();
-		analytics = new Analytics();
 		info.Load();
+		analytics = new Analytics();
 		
 		Application.targetFrameRate = 60;
 		
@@ -413,11 +413,11 @@ public class GameState : MonoBehaviour
 	{
 		get
 		{
-			return This.info.GetBool("anlt_firsttimetrytocraft");
+			return !This.info.GetBool("anlt_firsttimetrytocraft");
 		}
 		set
 		{
-			// The setter always stores true and ignores the value it is given.
+			// Stores that the first try is over, whatever the value; the getter reads the flag negated.
 			This.info.SetBool("anlt_firsttimetrytocraft", true);
 		}
 	}
