@@ -92,8 +92,8 @@ public static class Program
 
 	static void Click(string name)
 	{
-		GameObject go = GameObject.Find(name);
-		if (go == null || go.GetComponent<UIButton>() == null || !Visible(go))
+		GameObject go = Host.Objects().Find(delegate(GameObject g) { return g.name == name && g.GetComponent<UIButton>() != null; });
+		if (go == null || !Visible(go))
 			Console.WriteLine("no button " + name + " on screen");
 		else if (!go.GetComponent<UIButton>().isEnabled)
 			Console.WriteLine(name + " is disabled");

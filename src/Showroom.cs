@@ -38,6 +38,7 @@ public class Showroom : MonoBehaviour
 	Crafter crafter;
 	Vector3 dragStart;
 	bool swiped;
+	bool pressed;
 
 	public static Skin avatar { get { return This.skins[This.shown]; } }
 	public static Material platform { get { return This.platformMaterial; } }
@@ -145,16 +146,21 @@ public class Showroom : MonoBehaviour
 	{
 		This.dragStart = Input.mousePosition;
 		This.swiped = false;
+		This.pressed = true;
 	}
 
 	public static void OnDrag()
 	{
-		if (!This.swiped)
+		if (This.pressed && !This.swiped)
 			CheckSwipe();
 	}
 
 	public static bool EndDrag()
 	{
+		// A release whose press came before the game was ready has no start point: a plain tap.
+		if (!This.pressed)
+			return false;
+		This.pressed = false;
 		if (!This.swiped)
 			CheckSwipe();
 		return This.swiped;
