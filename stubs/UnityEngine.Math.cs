@@ -99,11 +99,6 @@ namespace UnityEngine
 			return (float)Math.Acos(d) * Mathf.Rad2Deg;
 		}
 
-		public static float Distance(Vector3 a, Vector3 b)
-		{
-			return (a - b).magnitude;
-		}
-
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
 		{
 			return a + (b - a) * Mathf.Clamp01(t);
@@ -237,7 +232,6 @@ namespace UnityEngine
 
 		public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
 		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
-		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 	}
 
 	public struct Rect
@@ -280,7 +274,6 @@ namespace UnityEngine
 		public static int Max(int a, int b) { return a > b ? a : b; }
 		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 		public static float Tan(float f) { return (float)Math.Tan(f); }
 		public static float Atan(float f) { return (float)Math.Atan(f); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }

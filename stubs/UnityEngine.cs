@@ -195,7 +195,6 @@ namespace UnityEngine
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
 
 		/// <summary>Calls the method of that name on every script of this object (not its children).</summary>
 		public void SendMessage(string method, object value)
@@ -210,11 +209,6 @@ namespace UnityEngine
 			SendMessage(method, null);
 		}
 
-		public void SendMessage(string method, object value, SendMessageOptions options)
-		{
-			SendMessage(method, value);
-		}
-
 		public static GameObject Find(string name)
 		{
 			foreach (GameObject go in Host.objects)
@@ -223,8 +217,6 @@ namespace UnityEngine
 			return null;
 		}
 	}
-
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	public class Component : Object
 	{
@@ -235,7 +227,6 @@ namespace UnityEngine
 		public Renderer renderer { get { return gameObject.renderer; } }
 		public Rigidbody rigidbody { get { return gameObject.rigidbody; } }
 		public ParticleSystem particleSystem { get { return gameObject.particleSystem; } }
-		public Collider collider { get { return gameObject.collider; } }
 
 		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return gameObject.GetComponent<T>(); }
@@ -280,13 +271,6 @@ namespace UnityEngine
 			if (!c.done)
 				Host.coroutines.Add(c);
 			return c;
-		}
-
-		public void StopAllCoroutines()
-		{
-			foreach (Coroutine c in Host.coroutines)
-				if (c.owner == this)
-					c.done = true;
 		}
 	}
 
@@ -346,12 +330,6 @@ namespace UnityEngine
 		}
 
 		public Transform root { get { return parent_ == null ? this : parent_.root; } }
-		public int childCount { get { return children.Count; } }
-
-		public Transform GetChild(int i)
-		{
-			return children[i];
-		}
 
 		public Vector3 lossyScale
 		{
@@ -422,12 +400,6 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public Material material;
-
-		public Material sharedMaterial
-		{
-			get { return material; }
-			set { material = value; }
-		}
 	}
 
 	public class MeshRenderer : Renderer
@@ -442,7 +414,6 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh;
-		public Mesh mesh { get { return sharedMesh; } }
 	}
 
 	public class ParticleSystem : Component
@@ -472,7 +443,8 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float pitch = 1f, volume = 1f;
-		public bool loop, mute;
+		public bool loop;
+
 		public bool isPlaying { get; private set; }
 
 		public void Play()
@@ -483,12 +455,6 @@ namespace UnityEngine
 		public void Stop()
 		{
 			isPlaying = false;
-		}
-
-		public void PlayOneShot(AudioClip clip)
-		{
-			this.clip = clip;
-			Play();
 		}
 	}
 
@@ -547,20 +513,10 @@ namespace UnityEngine
 			return block;
 		}
 
-		public Color[] GetPixels()
-		{
-			return GetPixels(0, 0, width, height);
-		}
-
 		public void SetPixels(int x, int y, int w, int h, Color[] block)
 		{
 			for (int j = 0; j < h; j++)
 				Array.Copy(block, j * w, pixels, (y + j) * width + x, w);
-		}
-
-		public void SetPixels(Color[] all)
-		{
-			SetPixels(0, 0, width, height, all);
 		}
 
 		/// <summary>Nothing is drawn here, so the screen reads as black.</summary>
@@ -616,7 +572,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum KeyCode { None, Space, Escape, Return }
+	public enum KeyCode { None, Space, Escape }
 
 	public enum SystemLanguage { English, German, French, Spanish, Russian, Unknown }
 
