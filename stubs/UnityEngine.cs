@@ -52,12 +52,7 @@ namespace UnityEngine
 
 		public static void Destroy(Object o)
 		{
-			Host.Destroy(o, 0f);
-		}
-
-		public static void Destroy(Object o, float t)
-		{
-			Host.Destroy(o, t);
+			Host.Destroy(o);
 		}
 
 		public static void DontDestroyOnLoad(Object o)
@@ -171,14 +166,9 @@ namespace UnityEngine
 			return GetComponentsInChildren(type, false);
 		}
 
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component
-		{
-			return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive), delegate(Component c) { return (T)c; });
-		}
-
 		public T[] GetComponentsInChildren<T>() where T : Component
 		{
-			return GetComponentsInChildren<T>(false);
+			return Array.ConvertAll(GetComponentsInChildren(typeof(T), false), delegate(Component c) { return (T)c; });
 		}
 
 		public Component GetComponentInChildren(Type type)
@@ -346,12 +336,6 @@ namespace UnityEngine
 		{
 			get { return parent_ == null ? localRotation : parent_.rotation * localRotation; }
 			set { localRotation = parent_ == null ? value : Quaternion.Inverse(parent_.rotation) * value; }
-		}
-
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 localEulerAngles
