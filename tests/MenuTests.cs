@@ -5,12 +5,6 @@ using Xunit;
 
 public class MenuTests
 {
-	static bool Shown(string name)
-	{
-		GameObject go = GameObject.Find(name);
-		return go != null && go.GetComponent<UIWidget>().alpha > 0f;
-	}
-
 	static bool Playing(string clip)
 	{
 		foreach (AudioSource a in GameObject.Find("Music").GetComponents<AudioSource>())
@@ -143,7 +137,7 @@ public class MenuTests
 		Play.Launch(true);
 		Assert.Contains("[Billing] purchase of jellyjump.removeads not paid", Play.Do("wait 0.3", "click NoAds", "wait 0.1"));
 		Assert.True(GameState.ads);
-		Assert.True(Shown("NoAds"));
+		Assert.True(Play.Shown("NoAds"));
 		Play.Do("tap", "wait 12", "click Home", "wait 0.5");
 		SA_Singleton<AndroidInAppPurchaseManager>.instance.inventory.MarkPurchased("jellyjump.removeads");
 		Assert.Contains("[AdMob] banner hidden", Play.Do("click RestoreIAPs"));
@@ -159,7 +153,7 @@ public class MenuTests
 		SA_Singleton<AndroidInAppPurchaseManager>.instance.inventory.MarkPurchased("jellyjump.removeads");
 		Play.Do("wait 0.1");
 		Assert.False(GameState.ads);
-		Assert.True(Shown("AdsOff"));
+		Assert.True(Play.Shown("AdsOff"));
 		Assert.Equal(0, Host.errors);
 	}
 

@@ -22,6 +22,13 @@ public static class Play
 		Host.Frame();
 	}
 
+	/// <summary>The named widget is on screen.</summary>
+	public static bool Shown(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		return go != null && go.GetComponent<UIWidget>().alpha > 0f;
+	}
+
 	/// <summary>Runs the start's commands and returns what they printed.</summary>
 	public static string Do(params string[] lines)
 	{

@@ -4,12 +4,6 @@ using Xunit;
 
 public class ShowroomTests
 {
-	static bool Shown(string name)
-	{
-		GameObject go = GameObject.Find(name);
-		return go != null && go.GetComponent<UIWidget>().alpha > 0f;
-	}
-
 	static UIButton Unlock()
 	{
 		return GameObject.Find("Unlock").GetComponent<UIButton>();
@@ -32,8 +26,8 @@ public class ShowroomTests
 		Play.Launch();
 		Play.Do("wait 0.3", "drag -100", "wait 0.3");
 		Assert.Equal("Pink jelly", Avatar.This.renderer.material.name);
-		Assert.True(Shown("Unlock") && Unlock().isEnabled);
-		Assert.False(Shown("Play"));
+		Assert.True(Play.Shown("Unlock") && Unlock().isEnabled);
+		Assert.False(Play.Shown("Play"));
 		Assert.Equal(1, Count("FirstTryToCraft=0"));
 		Play.Do("drag -100", "wait 0.3");
 		Assert.Equal("Blue jelly", Avatar.This.renderer.material.name);
@@ -41,8 +35,8 @@ public class ShowroomTests
 		Assert.Equal(1, Count("FirstTryToCraft=0"));
 		Play.Do("drag 100", "drag 100", "wait 0.3");
 		Assert.Equal("Green jelly", Avatar.This.renderer.material.name);
-		Assert.True(Shown("Play"));
-		Assert.False(Shown("Unlock"));
+		Assert.True(Play.Shown("Play"));
+		Assert.False(Play.Shown("Unlock"));
 		Assert.False(IngameUI.hasStarted);
 		Play.Do("tap");
 		Assert.Equal("Green jelly", Avatar.This.renderer.material.name);
@@ -57,7 +51,7 @@ public class ShowroomTests
 		Play.Launch();
 		GameState.collectables = 99;
 		Play.Do("wait 0.3", "drag -100", "wait 0.3");
-		Assert.True(Shown("Unlock"));
+		Assert.True(Play.Shown("Unlock"));
 		Assert.False(Unlock().isEnabled);
 		Assert.Contains("Unlock is disabled", Play.Do("click Unlock"));
 		Assert.False(Showroom.crafting);
@@ -91,7 +85,7 @@ public class ShowroomTests
 		Assert.Equal(Array.FindIndex(Showroom.This.skins, delegate(Showroom.Skin s) { return s.name == skin; }), GameState.selectedSkin);
 		Assert.Equal(0, GameState.collectables);
 		Assert.Equal("0", label.text);
-		Assert.True(Shown("Play"));
+		Assert.True(Play.Shown("Play"));
 		Assert.Contains("FirstCraft=0", GA.events);
 		Assert.Contains("CraftFunnel:Jelly2", GA.events);
 		Assert.Equal(0, Host.errors);
@@ -112,7 +106,7 @@ public class ShowroomTests
 		GameState.OnNewAvatar();
 		Play.Launch(true);
 		Play.Do("wait 0.3", "tap");
-		Assert.True(Shown("HeadStart"));
+		Assert.True(Play.Shown("HeadStart"));
 		float jelly = Y(Avatar.This), goo = Y(DeathSomething.This), cam = Y(Camera.main);
 		Play.Do("click HeadStart");
 		Assert.Equal(100, GameState.collectables);
@@ -123,9 +117,9 @@ public class ShowroomTests
 		Assert.InRange(Y(Avatar.This) - jelly, 4.8f, 5.2f);
 		Assert.True(Y(DeathSomething.This) > goo + 3f);
 		Assert.True(Y(Camera.main) > cam + 2f);
-		Assert.True(Shown("HeadStart"));
+		Assert.True(Play.Shown("HeadStart"));
 		Play.Do("tap", "wait 0.3");
-		Assert.False(Shown("HeadStart"));
+		Assert.False(Play.Shown("HeadStart"));
 		Assert.InRange(Y(Avatar.This) - jelly, 4.8f, 5.2f);
 		Assert.Contains("HeadStart1=1", GA.events);
 		Play.Do("wait 1");
