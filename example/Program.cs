@@ -34,20 +34,29 @@ public static class Program
 				Press(0f);
 				break;
 			case "drag":
-				Press(float.Parse(argument, CultureInfo.InvariantCulture));
+				float dx;
+				if (Number(argument, out dx))
+					Press(dx);
 				break;
 			case "click":
 				Click(argument);
 				break;
 			case "key":
-				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), argument, true);
+				KeyCode key;
+				if (!Enum.TryParse(argument, true, out key))
+				{
+					Console.WriteLine("no key " + argument);
+					break;
+				}
 				Host.KeyDown(key);
 				Host.Frame();
 				Host.KeyUp(key);
 				Host.Frame();
 				break;
 			case "wait":
-				Host.Run(float.Parse(argument, CultureInfo.InvariantCulture));
+				float seconds;
+				if (Number(argument, out seconds))
+					Host.Run(seconds);
 				break;
 			case "pause":
 			case "resume":
@@ -64,6 +73,14 @@ public static class Program
 				Console.WriteLine("unknown command: " + words[0]);
 				break;
 		}
+	}
+
+	static bool Number(string text, out float value)
+	{
+		if (float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+			return true;
+		Console.WriteLine("not a number: " + text);
+		return false;
 	}
 
 	/// <summary>A press that hits no button goes to UICamera.fallThrough; a drag moves it DX pixels first.</summary>
@@ -114,12 +131,20 @@ public static class Program
 			UILabel label = go.GetComponent<UILabel>();
 			UITexture picture = go.GetComponent<UITexture>();
 			if (button != null)
-				Console.WriteLine("button " + go.name + (button.isEnabled ? "" : " (disabled)"));
+				Console.WriteLine("button " + go.name + (button.normalSprite != null ? " " + button.normalSprite : "") + (button.isEnabled ? "" : " (disabled)"));
 			if (label != null)
 				Console.WriteLine("label " + go.name + ": " + label.text);
 			if (picture != null && picture.mainTexture != null)
-				Console.WriteLine("picture " + go.name + ": " + picture.mainTexture.width + "x" + picture.mainTexture.height);
+				Console.WriteLine("picture " + go.name + ": " + picture.mainTexture.width + "x" + picture.mainTexture.height + ", scale " + go.transform.lossyScale.x.ToString("0.##", CultureInfo.InvariantCulture));
 		}
-		Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "jelly {0:F2}, goo {1:F2}", Avatar.This.transform.position.y, DeathSomething.This.transform.position.y));
+		foreach (GameObject go in Host.Objects())
+		{
+			foreach (AudioSource sound in go.GetComponents<AudioSource>())
+				if (sound.loop && sound.isPlaying)
+					Console.WriteLine("playing " + sound.clip.name);
+			if (go.activeInHierarchy && go.GetComponent<NewRecordObject>() != null && go.renderer.enabled)
+				Console.WriteLine("record marker");
+		}
+		Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "level {0}, jelly {1} {2:F2}, goo {3:F2}", Application.loadedLevel, Avatar.This.renderer.material.name, Avatar.This.transform.position.y, DeathSomething.This.transform.position.y));
 	}
 }

@@ -79,7 +79,13 @@ public static class Scene
 		move.delayToNextWhenMoveUp = 0.3f;
 		move.heightToNextWhenMoveUp = 2f;
 		if (record)
-			Add<NewRecordObject>(Block("Record", block.transform, 0f, 0.5f, 0.1f, 0.1f)).GetComponent<BoxCollider>().enabled = false;
+		{
+			// The marker is hidden until the piece that passes the old best activates it.
+			GameObject marker = Block("Record", block.transform, 0f, 0.5f, 0.1f, 0.1f);
+			Add<NewRecordObject>(marker);
+			marker.GetComponent<BoxCollider>().enabled = false;
+			marker.renderer.enabled = false;
+		}
 		return Host.Prefab(root);
 	}
 
@@ -171,7 +177,7 @@ public static class Scene
 		{
 			Showroom.Skin skin = new Showroom.Skin();
 			skin.name = colours[i];
-			skin.material = new Material(colours[i] + " jelly");
+			skin.material = new Material(colours[i]);
 			skin.tail = skin.splash = skin.splash_middle = skin.death01 = skin.death03 = skin.death03_middle = effect;
 			skin.coin01 = skin.coin02 = skin.coin02_middle = effect;
 			showroom.skins[i] = skin;

@@ -13,14 +13,6 @@ public class MenuTests
 		return false;
 	}
 
-	static string Sprite(string button)
-	{
-		foreach (GameObject go in Host.Objects())
-			if (go.name == button && go.GetComponent<UIButton>() != null)
-				return go.GetComponent<UIButton>().normalSprite;
-		return null;
-	}
-
 	static string Countdown()
 	{
 		GameObject go = GameObject.Find("Countdown");
@@ -66,26 +58,25 @@ public class MenuTests
 	public void SoundsAndMusicToggle()
 	{
 		Play.Launch();
-		Play.Do("wait 0.3");
-		Assert.True(Playing("theme"));
-		Play.Do("click Sounds", "click Music");
-		Assert.Equal("main_icon_sound_off", Sprite("Sounds"));
-		Assert.Equal("main_icon_music_off", Sprite("Music"));
-		Assert.False(Playing("theme"));
+		Assert.Contains("playing theme", Play.Do("wait 0.3", "screen"));
+		string screen = Play.Do("click Sounds", "click Music", "screen");
+		Assert.Contains("button Sounds main_icon_sound_off", screen);
+		Assert.Contains("button Music main_icon_music_off", screen);
+		Assert.DoesNotContain("playing", screen);
 		Assert.False(Playing("tap"));
 		Play.Do("tap", "wait 12");
 		Assert.True(Avatar.This.isDead);
 		Play.Launch(true);
-		Play.Do("wait 0.3");
-		Assert.Equal("main_icon_sound_off", Sprite("Sounds"));
-		Assert.Equal("main_icon_music_off", Sprite("Music"));
-		Assert.False(Playing("theme"));
+		screen = Play.Do("wait 0.3", "screen");
+		Assert.Contains("button Sounds main_icon_sound_off", screen);
+		Assert.Contains("button Music main_icon_music_off", screen);
+		Assert.DoesNotContain("playing", screen);
 		Play.Do("click Rate");
 		Assert.False(Playing("tap"));
-		Play.Do("click Sounds", "click Music");
-		Assert.Equal("main_icon_sound_on", Sprite("Sounds"));
-		Assert.Equal("main_icon_music_on", Sprite("Music"));
-		Assert.True(Playing("theme"));
+		screen = Play.Do("click Sounds", "click Music", "screen");
+		Assert.Contains("button Sounds main_icon_sound_on", screen);
+		Assert.Contains("button Music main_icon_music_on", screen);
+		Assert.Contains("playing theme", screen);
 		Assert.True(Playing("tap"));
 	}
 
@@ -111,7 +102,7 @@ public class MenuTests
 		Assert.True(Avatar.This.isDead);
 		string score = Scores.current.ToString();
 		string output = Play.Do("wait 2", "click Share");
-		Assert.Contains("[Share] Jelly Jump | I scored " + score + " points in Jelly Jump! Can you beat me?", output);
+		Assert.Contains("[Share] My score | I scored " + score + " points! Can you beat me?", output);
 		Texture2D picture = AndroidSocialGate.lastTexture;
 		Assert.Same(Screenshot.lastCapture, picture);
 		int right = 8 + 8 * score.Length;
@@ -120,11 +111,8 @@ public class MenuTests
 		Assert.Equal(Color.black, picture.GetPixel(right, 8));
 		Assert.Equal(Color.black, picture.GetPixel(7, 8));
 		Assert.Equal(Color.black, picture.GetPixel(8, 20));
-		Transform share = GameObject.Find("Share").transform;
-		Play.Do("click Preview", "wait 0.2");
-		Assert.Equal(new Vector3(4f, 4f, 4f), share.localScale);
-		Play.Do("click Preview", "wait 0.2");
-		Assert.Equal(Vector3.one, share.localScale);
+		Assert.Contains("picture Preview: 240x400, scale 4", Play.Do("click Preview", "wait 0.2", "screen"));
+		Assert.Contains("picture Preview: 240x400, scale 1", Play.Do("click Preview", "wait 0.2", "screen"));
 		Assert.Equal(0, Host.errors);
 	}
 
@@ -183,6 +171,16 @@ public class MenuTests
 			Assert.Contains("SG_NewPlayer:" + e, GA.events);
 			Assert.Contains("RG_NewPlayer:" + e, GA.events);
 		}
+	}
+
+	[Fact]
+	// A wrong argument is told in one line and the next command still runs.
+	public void TypedMistakesAreTold()
+	{
+		Play.Launch();
+		Assert.Equal("no key Esc\nnot a number: abc\nnot a number: left\n", Play.Do("key Esc", "wait abc", "drag left").Replace("\r", ""));
+		Play.Do("wait 0.3", "tap");
+		Assert.True(IngameUI.hasStarted);
 	}
 
 	[Fact]

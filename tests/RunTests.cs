@@ -17,7 +17,7 @@ public class RunTests
 
 	static int Marked()
 	{
-		return Host.Objects().FindAll(delegate(GameObject go) { return go.GetComponent<NewRecordObject>() != null && go.renderer.enabled; }).Count;
+		return Play.Do("screen").Split('\n').Count(delegate(string line) { return line.Trim() == "record marker"; });
 	}
 
 	static void Start()
@@ -178,13 +178,13 @@ public class RunTests
 		string screen = Play.Do("wait 2", "click Restart", "wait 0.1", "screen");
 		Assert.True(IngameUI.hasStarted);
 		Assert.Contains("button Pause", screen);
-		Assert.Equal(0, Application.loadedLevel);
+		Assert.Contains("level 0, ", screen);
 		for (int i = 0; i < 2; i++)
 		{
 			Die();
 			Play.Do("wait 2", "click Restart", "wait 0.1");
 		}
-		Assert.Equal(1, Application.loadedLevel);
+		Assert.Contains("level 1, ", Play.Do("screen"));
 		Assert.True(IngameUI.hasStarted);
 	}
 

@@ -25,21 +25,21 @@ public class ShowroomTests
 	{
 		Play.Launch();
 		Play.Do("wait 0.3", "drag -100", "wait 0.3");
-		Assert.Equal("Pink jelly", Avatar.This.renderer.material.name);
+		Assert.Contains(", jelly Pink ", Play.Do("screen"));
 		Assert.True(Play.Shown("Unlock") && Unlock().isEnabled);
 		Assert.False(Play.Shown("Play"));
 		Assert.Equal(1, Count("FirstTryToCraft=0"));
 		Play.Do("drag -100", "wait 0.3");
-		Assert.Equal("Blue jelly", Avatar.This.renderer.material.name);
+		Assert.Equal("Blue", Avatar.This.renderer.material.name);
 		Assert.Equal(1, Count("TryToCraft"));
 		Assert.Equal(1, Count("FirstTryToCraft=0"));
 		Play.Do("drag 100", "drag 100", "wait 0.3");
-		Assert.Equal("Green jelly", Avatar.This.renderer.material.name);
+		Assert.Equal("Green", Avatar.This.renderer.material.name);
 		Assert.True(Play.Shown("Play"));
 		Assert.False(Play.Shown("Unlock"));
 		Assert.False(IngameUI.hasStarted);
 		Play.Do("tap");
-		Assert.Equal("Green jelly", Avatar.This.renderer.material.name);
+		Assert.Equal("Green", Avatar.This.renderer.material.name);
 		Assert.True(IngameUI.hasStarted);
 		Assert.Equal(0, Host.errors);
 	}
@@ -81,7 +81,7 @@ public class ShowroomTests
 		string skin = Showroom.avatar.name;
 		Assert.NotEqual("Green", skin);
 		Assert.Equal(new string[] { skin }, GameState.availableSkins);
-		Assert.Equal(skin + " jelly", Avatar.This.renderer.material.name);
+		Assert.Equal(skin, Avatar.This.renderer.material.name);
 		Assert.Equal(Array.FindIndex(Showroom.This.skins, delegate(Showroom.Skin s) { return s.name == skin; }), GameState.selectedSkin);
 		Assert.Equal(0, GameState.collectables);
 		Assert.Equal("0", label.text);
@@ -91,7 +91,7 @@ public class ShowroomTests
 		Assert.Equal(0, Host.errors);
 		Play.Launch(true);
 		Assert.Equal(0, GameState.collectables);
-		Assert.Equal(skin + " jelly", Avatar.This.renderer.material.name);
+		Assert.Equal(skin, Avatar.This.renderer.material.name);
 		Assert.True(Showroom.canPlay);
 	}
 
