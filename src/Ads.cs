@@ -93,6 +93,11 @@ public class Ads
 	{
 	}
 
+	private static void OnInterstitialFailedToLoad(object sender, AdFailedToLoadEventArgs args)
+	{
+		adMobInterstitialLoading = false;
+	}
+
 	private static void OnIADInterstitialLoaded()
 	{
 		Ads.iAdInterstitialReady = true;
@@ -124,8 +129,8 @@ public class Ads
 
 	private static void LoadAdMobInterstitial()
 	{
-		// Stops a second load while one is pending; ShowInterstitial and LoadNewInterstitial clear
-		// the flag.
+		// Stops a second load while one is pending; ShowInterstitial, LoadNewInterstitial and a
+		// failed load clear the flag.
 		if (adMobInterstitialLoading)
 		{
 			return;
@@ -138,6 +143,7 @@ public class Ads
 		}
 		Ads.adMobInterstitial = new InterstitialAd(adMobInterstitialId);
 		adMobInterstitial.AdClosed += OnInterstitialClosed;
+		adMobInterstitial.AdFailedToLoad += OnInterstitialFailedToLoad;
 		AdRequest request = new AdRequest.Builder().Build();
 		Ads.adMobInterstitial.LoadAd(request);
 	}
@@ -173,10 +179,10 @@ public class Ads
 		get
 		{
 			float result = -1f;
-			// Only the first character is parsed, so "iPhone OS 10.3" gives 1; if parsing fails,
+			// The major version is parsed, so "iPhone OS 10.3" gives 10; if parsing fails,
 			// TryParse leaves 0, not -1.
 			string value = SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty);
-			float.TryParse(value.Substring(0, 1), out result);
+			float.TryParse(value.Split('.')[0], out result);
 			return result;
 		}
 	}

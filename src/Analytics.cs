@@ -72,7 +72,7 @@ public class Analytics
 		{
 			float result = -1f;
 			string value = SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty);
-			float.TryParse(value.Substring(0, 1), out result);
+			float.TryParse(value.Split('.')[0], out result);
 			return result;
 		}
 	}

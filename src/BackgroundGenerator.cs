@@ -111,15 +111,16 @@ public class BackgroundGenerator : MonoBehaviour {
 
 		for (int i = 0; i < maxObjectsAhead; i++)
 		{
+			var ind = UnityEngine.Random.Range(0, prefabs.Length);
 			if (i != 0)
 			{
 				// The mesh's z extent times the y scale is used as the half-height, which assumes
 				// the prefab is rotated so that local z faces world up. Each piece is placed one
-				// half-height above the previous piece's centre plus its own half-height.
-				pos += Vector3.up * currentObjects[i - 1].GetComponent<MeshFilter>().sharedMesh.bounds.extents.z * currentObjects[i - 1].transform.localScale.y;
+				// half-height above the previous piece's centre plus its own half-height; the
+				// previous one was added below, after that piece was placed.
+				pos += Vector3.up * prefabs[ind].GetComponent<MeshFilter>().sharedMesh.bounds.extents.z * prefabs[ind].transform.localScale.y;
 			}
 
-			var ind = UnityEngine.Random.Range(0, prefabs.Length);
 			currentObjects[i] = GetInstance(ind);
 			currentObjects[i].transform.localPosition = pos;
 

@@ -119,7 +119,15 @@ class GameInfo
 			bf.Binder = new TableBinder();
 			// A file holding something other than a Hashtable leaves table null, and every later
 			// getter then throws.
-			table = bf.Deserialize(file) as Hashtable;
+			try
+			{
+				table = bf.Deserialize(file) as Hashtable;
+			}
+			catch (SerializationException)
+			{
+				// A corrupt or truncated file is not read: the file is closed below and the launch
+				// goes on with the table as it was.
+			}
 			file.Close();
 		}
 	}

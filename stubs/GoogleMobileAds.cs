@@ -1,5 +1,6 @@
 // Stand-in for the AdMob ads plug-in: no network here, ads are placeholders that show by printing a
-// line; an interstitial loads at once and closes right after it shows.
+// line; an interstitial loads at once (or fails at once while offline is set) and closes right after
+// it shows.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -58,11 +59,19 @@ namespace GoogleMobileAds.Api
 		}
 	}
 
+	public class AdFailedToLoadEventArgs : EventArgs
+	{
+	}
+
 	public class InterstitialAd
 	{
+		/// <summary>Set by a test: loads fail as with no network.</summary>
+		public static bool offline;
+
 		bool loaded;
 
 		public event EventHandler<EventArgs> AdClosed;
+		public event EventHandler<AdFailedToLoadEventArgs> AdFailedToLoad;
 
 		public InterstitialAd(string id)
 		{
@@ -70,7 +79,11 @@ namespace GoogleMobileAds.Api
 
 		public void LoadAd(AdRequest request)
 		{
-			loaded = true;
+			loaded = !offline;
+			if (offline && AdFailedToLoad != null)
+			{
+				AdFailedToLoad(this, new AdFailedToLoadEventArgs());
+			}
 		}
 
 		public bool IsLoaded()

@@ -85,7 +85,30 @@ public class RunTests
 		Assert.True(Walls().Min(delegate(GameObject go) { return go.transform.position.y; }) > low + 8f);
 		Assert.True(Walls().Max(delegate(GameObject go) { return go.transform.position.y; }) > top + 8f);
 		Assert.True(GameState.collectables > 100);
+		// Background pieces of different heights abut.
+		BackgroundGenerator stack = new GameObject("Stack").AddComponent<BackgroundGenerator>();
+		stack.maxObjectsAhead = 12;
+		stack.prefabs = new GameObject[] { Piece("Low", 1f), Piece("High", 3f) };
+		Host.Frame();
+		List<GameObject> pieces = Host.Objects().FindAll(delegate(GameObject go) { return go.transform.parent == stack.transform && go.renderer.enabled; });
+		pieces.Sort(delegate(GameObject a, GameObject b) { return a.transform.position.y.CompareTo(b.transform.position.y); });
+		for (int i = 1; i < pieces.Count; i++)
+			Assert.Equal(Half(pieces[i - 1]) + Half(pieces[i]), pieces[i].transform.position.y - pieces[i - 1].transform.position.y, 3);
 		Assert.Equal(0, Host.errors);
+	}
+
+	static GameObject Piece(string name, float height)
+	{
+		GameObject go = Host.Prefab(new GameObject(name));
+		go.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+		go.GetComponent<MeshFilter>().sharedMesh.bounds = new Bounds(Vector3.zero, new Vector3(10f, 0.1f, height));
+		go.AddComponent<MeshRenderer>();
+		return go;
+	}
+
+	static float Half(GameObject piece)
+	{
+		return piece.GetComponent<MeshFilter>().sharedMesh.bounds.extents.z;
 	}
 
 	[Fact]
@@ -153,7 +176,7 @@ public class RunTests
 	}
 
 	[Fact]
-	// An interstitial shows 0.7 s after every 4th end of a run.
+	// An interstitial shows 0.7 s after every 4th end of a run, also when a load before failed.
 	public void InterstitialAfterFourthEnd()
 	{
 		Play.Launch();
@@ -164,6 +187,16 @@ public class RunTests
 			before += Die() + Play.Do("wait 2", "click Restart");
 		Assert.DoesNotContain("[AdMob] interstitial shown", before + Die() + Play.Do("wait 0.6"));
 		Assert.Contains("[AdMob] interstitial shown", Play.Do("wait 0.2"));
+		// The next load fails offline; the one before the next 4th end is tried again.
+		GoogleMobileAds.Api.InterstitialAd.offline = true;
+		Play.Do("wait 2", "click Restart");
+		GoogleMobileAds.Api.InterstitialAd.offline = false;
+		for (int i = 0; i < 3; i++)
+		{
+			Die();
+			Play.Do("wait 2", "click Restart");
+		}
+		Assert.Contains("[AdMob] interstitial shown", Die() + Play.Do("wait 0.8"));
 	}
 
 	[Fact]

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using Xunit;
@@ -30,7 +29,7 @@ public class SaveTests
 	}
 
 	[Fact]
-	// The binder refuses a save that holds a type outside its list.
+	// The binder refuses a save that holds a type outside its list; the load goes on with an empty table.
 	public void ForeignTypeInSaveIsRefused()
 	{
 		Play.Launch();
@@ -38,7 +37,9 @@ public class SaveTests
 		table["clkt"] = new List<int>();
 		using (FileStream file = File.Create(Path.Combine(Play.folder, "gameinfo.dat")))
 			new BinaryFormatter().Serialize(file, table);
-		Assert.Throws<SerializationException>(delegate { new GameInfo().Load(); });
+		GameInfo info = new GameInfo();
+		info.Load();
+		Assert.False(info.Contains("clkt"));
 	}
 
 	[Fact]
