@@ -32,23 +32,23 @@ public class BackgroundGenerator : MonoBehaviour {
 	/// </summary>
 	GameObject GetInstance(int index)
 	{
-		var a = pool[index];
+		var instances = pool[index];
 
-		foreach (var b in a)
+		foreach (var instance in instances)
 		{
-			if (b.GetComponentInChildren<Renderer>().enabled)
+			if (instance.GetComponentInChildren<Renderer>().enabled)
 			{
 				continue;
 			}
 
-			var rs = b.GetComponentsInChildren<Renderer>();
+			var rs = instance.GetComponentsInChildren<Renderer>();
 
 			foreach (var r in rs)
 			{
 				r.enabled = true;
 			}
 
-			return b;
+			return instance;
 		}
 
 		Debug.LogError("nope, nope, nope, nope");
@@ -124,10 +124,9 @@ public class BackgroundGenerator : MonoBehaviour {
 			currentObjects[i] = GetInstance(ind);
 			currentObjects[i].transform.localPosition = pos;
 
-			float z = prefabs[ind].GetComponent<MeshFilter>().sharedMesh.bounds.extents.z * prefabs[ind].transform.localScale.y;
-			z = z;
+			float halfHeight = prefabs[ind].GetComponent<MeshFilter>().sharedMesh.bounds.extents.z * prefabs[ind].transform.localScale.y;
 
-			pos += Vector3.up * z;
+			pos += Vector3.up * halfHeight;
 
 		}
 	}
@@ -157,15 +156,13 @@ public class BackgroundGenerator : MonoBehaviour {
 			var height = currentObjects[maxObjectsAhead - 2].GetComponent<MeshFilter>().sharedMesh.bounds.extents.z * currentObjects[maxObjectsAhead - 2].transform.localScale.y;
 			height += prefabs[index].GetComponent<MeshFilter>().sharedMesh.bounds.extents.z * prefabs[index].transform.localScale.y;
 
-			height = height;
-
 			Vector3 basePos = currentObjects[maxObjectsAhead - 2].transform.localPosition;
 			Vector3 overTheBasePos = basePos + Vector3.up * height;
 
-			var neww = GetInstance(index);
-			neww.transform.localPosition = overTheBasePos;
+			var newPiece = GetInstance(index);
+			newPiece.transform.localPosition = overTheBasePos;
 
-			currentObjects[maxObjectsAhead - 1] = neww;
+			currentObjects[maxObjectsAhead - 1] = newPiece;
 
 		}
 	}
