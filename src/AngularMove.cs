@@ -48,19 +48,19 @@ public class AngularMove : Move {
 		float delta = (targetAngle - angles.z);
 		// The speed that would reach the target in exactly this frame; using the smaller of it and
 		// currentSpeed stops the piece from overshooting.
-		float currentSpeed2 = Mathf.Abs(delta) / Time.deltaTime;
+		float compareSpeed = Mathf.Abs(delta) / Time.deltaTime;
 
 		float normDist = 1f - Mathf.Clamp01(Mathf.Abs(delta) / initialDistance);
 
 		// Done when within doneAngle, past the normalized threshold if allowed, or able to finish
 		// within one frame.
-		if (Mathf.Abs(delta) < doneAngle || ((normDist > Mathf.Max(minNormalizedDoneDistance, normalizedDoneDistance) && allowNormalizedDoneDistance) || currentSpeed2 < currentSpeed)) {
+		if (Mathf.Abs(delta) < doneAngle || ((normDist > Mathf.Max(minNormalizedDoneDistance, normalizedDoneDistance) && allowNormalizedDoneDistance) || compareSpeed < currentSpeed)) {
 			hasDone |= objective;
 		}
 
-		if (currentSpeed2 < currentSpeed) hasClosed |= objective;
+		if (compareSpeed < currentSpeed) hasClosed |= objective;
 
-		angles.z += Mathf.Sign(delta) * Mathf.Min(currentSpeed2, currentSpeed) * Time.deltaTime;
+		angles.z += Mathf.Sign(delta) * Mathf.Min(compareSpeed, currentSpeed) * Time.deltaTime;
 
 		if (normDist >= accelerationDistance) {
 			currentSpeed += acceleration * Time.deltaTime;

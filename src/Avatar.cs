@@ -280,7 +280,7 @@ public class Avatar : MonoBehaviour {
 	/// Begins an off-course death. It frees the body and pushes it along +z, but leaves dead unset,
 	/// so the Kill that follows from the death zone still runs.
 	/// </summary>
-	public void Kill2()
+	public void KillOffCourse()
 	{
 		if (dead)
 		{
@@ -455,7 +455,7 @@ public class Avatar : MonoBehaviour {
 			float dist = Mathf.Abs(point.GameObject.transform.position.x - startPos.x);
 			if (dist > autoDeathOffset)
 			{
-				Kill2();
+				KillOffCourse();
 				deathDirection = point.GameObject.transform.position - mesh.CentralPoint.GameObject.transform.position;
 				deathDirection.z = 0;
 				deathDirection.Normalize();
@@ -483,16 +483,16 @@ public class Avatar : MonoBehaviour {
 		newDir.Normalize();
 
 
-		float angle1 = Vector3.Angle(transform.up, Vector3.up);
+		float tilt = Vector3.Angle(transform.up, Vector3.up);
 
 		// Lerp clamps its parameter, so tilts below minAngle map to the Min value and tilts of 90°
 		// or more map to the Max value.
-		float minAngle1 = Mathf.Lerp(stabilizationRotationMin, stabilizationRotationMax, (angle1 - minAngle) / (90 - minAngle));
+		float stabilizationRotation = Mathf.Lerp(stabilizationRotationMin, stabilizationRotationMax, (tilt - minAngle) / (90 - minAngle));
 
 
 		float sign = Mathf.Sign(Vector3.Cross(transform.up, Vector3.up).z);
-		float rot = Mathf.Abs(angle1) / Time.deltaTime;
-		minAngle1 = Mathf.Min(minAngle1, rot);
+		float rot = Mathf.Abs(tilt) / Time.deltaTime;
+		stabilizationRotation = Mathf.Min(stabilizationRotation, rot);
 
 		float diff = Mathf.Abs(targetDir.x) * stabilization;
 

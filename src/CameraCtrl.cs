@@ -94,8 +94,8 @@ public class CameraCtrl : MonoBehaviour
 	float xfov_to_yfov(float xfov, float aspect)
 	{
 		xfov = xfov * Mathf.Deg2Rad;
-		var num1 = 2f * Mathf.Atan(Mathf.Tan(xfov * 0.5f) / aspect);
-		return num1 * Mathf.Rad2Deg;
+		var yfov = 2f * Mathf.Atan(Mathf.Tan(xfov * 0.5f) / aspect);
+		return yfov * Mathf.Rad2Deg;
 	}
 
 	// Update is called once per frame

@@ -159,18 +159,18 @@ public class Generator : MonoBehaviour
 			{
 				List<Set> candidates = new List<Set>();
 
-				foreach (Set sets in level.sets)
+				foreach (Set levelSet in level.sets)
 				{
 					// A set is eligible only if it differs from the current one, has prefabs and
 					// has waited out its recycle count. With fewer than two sets the single set is
 					// always eligible, even if empty. If nothing qualifies, candidates is empty
 					// and Random.Range(0, 0) returns 0, so indexing throws.
-					if ((sets != level.currentSet && sets.prefabs.Length > 0 && sets.recycleCounter <= 0) || level.sets.Length < 2)
-						candidates.Add(sets);
+					if ((levelSet != level.currentSet && levelSet.prefabs.Length > 0 && levelSet.recycleCounter <= 0) || level.sets.Length < 2)
+						candidates.Add(levelSet);
 
 					// Every set counts down on each switch, including the one just chosen, so
 					// recycleIn is measured in set switches.
-					sets.recycleCounter--;
+					levelSet.recycleCounter--;
 				}
 
 				level.currentSet = candidates[UnityEngine.Random.Range(0, candidates.Count)];
@@ -200,9 +200,9 @@ public class Generator : MonoBehaviour
 
 			if (last != null && last.forbidden != null)
 			{
-				int tries2 = 50;
+				int pickTries = 50;
 
-				for (; tries2 > 0; tries2--)
+				for (; pickTries > 0; pickTries--)
 				{
 					// Rejects prefabs whose name appears in the previous piece's forbidden list.
 					if (Array.FindIndex(last.forbidden, delegate(string forbObj) { return forbObj == set.prefabs[index].name; }) < 0)
@@ -224,7 +224,7 @@ public class Generator : MonoBehaviour
 						index = UnityEngine.Random.Range(0, set.prefabs.Length);
 				}
 
-				if (tries2 <= 0)
+				if (pickTries <= 0)
 				{
 					bool found = false;
 					for (int i = 0; i < set.prefabs.Length; i++)
@@ -396,8 +396,8 @@ public class Generator : MonoBehaviour
 				move.death = death;
 			}
 
-			Renderer[] rr = lastObject.GetComponentsInChildren<Renderer>();
-			foreach(var r in rr)
+			Renderer[] renderers = lastObject.GetComponentsInChildren<Renderer>();
+			foreach(var r in renderers)
 			{
 				r.material = Showroom.platform;
 			}
@@ -446,10 +446,10 @@ public class Generator : MonoBehaviour
 			{
 				nextCollectableTime = Time.time + UnityEngine.Random.Range(currentDifficulty.collectableUpTimeMin, currentDifficulty.collectableUpTimeMax);
 
-				GameObject go1 = GameObject.Instantiate(collectable,
+				GameObject collectableObject = GameObject.Instantiate(collectable,
 				                                        startPoint + Vector3.up * newLastMovable.height * 0.5f, Quaternion.identity) as GameObject;
 
-				collectables.Add(go1);
+				collectables.Add(collectableObject);
 			}
 		}
 
