@@ -209,8 +209,8 @@ public class Ads
 		Ads.adMobBanner.Hide();
 		// The handlers are attached before CreateAd so that an early load or failure event is not
 		// missed.
-		FacebookAds.instance.onFailedToLoad += new FacebookAds.EventDlg(OnFailedToLoadFBAd);
-		FacebookAds.instance.onLoaded += new FacebookAds.EventDlg(OnLoadedFBAd);
+		FacebookAds.instance.onFailedToLoad += OnFailedToLoadFBAd;
+		FacebookAds.instance.onLoaded += OnLoadedFBAd;
 		FacebookAds.instance.CreateAd(Ads.facebookBannerId);
 		Ads.supportIAD = false;
 		LoadNewInterstitial();

@@ -100,7 +100,7 @@ public class Analytics
 
 		// instance must already exist, or this throws; the GameState constructor path creates it
 		// in FirstLaunch.
-		instance.ReportDesign("SessionsSinceStart", (float)(sessionsSinceStart));
+		instance.ReportDesign("SessionsSinceStart", sessionsSinceStart);
 	}
 
 	public static void OnBtn(string btnName)

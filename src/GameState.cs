@@ -118,7 +118,7 @@ public class GameState : MonoBehaviour
 		if ( firstTime )
 		{
 			// On a first install, the Google Play connection, ads and billing wait 13 seconds.
-			This.StartCoroutine(WaitAndFirsInit(13f));
+			This.StartCoroutine(WaitAndFirstInit(13f));
 			
 			if (isOldDevice)
 			{
@@ -170,7 +170,7 @@ public class GameState : MonoBehaviour
 		else
 		{
 			// message
-			AndroidMessage msg = AndroidMessage.Create("Error", "Log into Google Play  to see the leaderboard.");
+			AndroidMessage.Create("Error", "Log into Google Play  to see the leaderboard.");
 		}
 	}
 	
@@ -192,7 +192,7 @@ public class GameState : MonoBehaviour
 		yield return new WaitForSeconds(waitTime);
 	}
 	
-	private static IEnumerator WaitAndFirsInit(float waitTime)
+	private static IEnumerator WaitAndFirstInit(float waitTime)
 	{
 		yield return new WaitForSeconds(waitTime);
 		GooglePlayConnection.ActionConnectionResultReceived += This.ActionConnectionResultReceived;

@@ -227,7 +227,7 @@ public class IngameUI : MonoBehaviour {
 			// non-empty for the pick below.
 			if (GameState.lastPlayedLevels.Count >= Application.levelCount) GameState.lastPlayedLevels.Clear();
 			GameState.playedThisLevel = 0;
-			var numers = new System.Collections.Generic.List<int>(Application.levelCount - 1);
+			var levels = new System.Collections.Generic.List<int>(Application.levelCount - 1);
 			for (int i = 0; i < Application.levelCount; i++) {
 				bool allowed = true;
 				for (int j = 0; j < GameState.lastPlayedLevels.Count; j++) {
@@ -236,10 +236,10 @@ public class IngameUI : MonoBehaviour {
 						break;
 					}
 				}
-				if (allowed) numers.Add(i);
+				if (allowed) levels.Add(i);
 			}
 
-			newLevel = numers[Random.Range(0, numers.Count)];
+			newLevel = levels[Random.Range(0, levels.Count)];
 		}
 		Application.LoadLevel(newLevel);
 		// The ad calls run after LoadLevel is requested because the scene switch only happens at
@@ -483,7 +483,7 @@ public class IngameUI : MonoBehaviour {
 
 		if (paused) {
 			if (countDownTime >= 0f) {
-				countDownTime -= (dtRealtime);
+				countDownTime -= dtRealtime;
 				if (pauseCountdown != null) {
 					int number = Mathf.FloorToInt(countDownTime);
 					// The label keeps 1 while the last second runs out, since the game unpauses
@@ -559,8 +559,7 @@ public class IngameUI : MonoBehaviour {
 	public void OnShare() {
 		Music.PlayCommonSound(tapSounds, 1f);
 
-		string t = Localization.Get("share_text1");
-		string s = t;
+		string s = Localization.Get("share_text1");
 		s = s + " " + Scores.current + " ";
 		s += Localization.Get("share_text2");
 		s += " https://play.google.com/store/apps/details?id=com.telbetor.jellyjump";

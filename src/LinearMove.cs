@@ -64,7 +64,7 @@ public class LinearMove : Move {
 		if (hasClosed && !IngameUI.isRunning) {
 			// Stops the rigidbody so a closed piece does not keep sliding while the game is paused
 			// or over.
-			rigidbody.velocity = Vector3.zero;;
+			rigidbody.velocity = Vector3.zero;
 			return;
 		}
 
